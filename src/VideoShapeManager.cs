@@ -1,4 +1,3 @@
-using DalviTra.VideoPlayer;
 using System;
 using System.Collections.Generic;
 using System.Windows.Controls;
@@ -334,7 +333,7 @@ namespace DalviTra
                                 vm.OnDataLoaded();
                                 // Tells listeners, keyed by shape id, that the source changed so
                                 // the player reloads it.
-                                MessengerHelper.Send(PrepareEvents.ReplaceSource, vm.Shape.id);
+                                MessengerHelper.Send(PrepareEvents.刷新媒体资源, vm.Shape.id);
                                 break;
                             }
                         }
