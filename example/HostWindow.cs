@@ -95,6 +95,8 @@ namespace VideoHost
             vm.ShapeType = manager.ShapeType;
             vm.OnDataLoaded();
             view.DataContext = vm;
+            view.BorderBrush = Brushes.LightGray;
+            view.BorderThickness = new Thickness(1);
             view.ContextMenu = new ContextMenu();
             view.ContextMenuOpening += (s, e) => FillMenu(view.ContextMenu.Items, ((IShapeRightMenu)manager).GetMenuList(vm), vm);
             view.PreviewMouseDown += (s, e) =>
