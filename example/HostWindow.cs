@@ -41,13 +41,7 @@ namespace VideoHost
             toolbar.Children.Add(ToolButton("插入视频", () => AddShape(((IShapeDropCreate)manager).CreateDefaultShape(new ShapeButton()))));
             toolbar.Children.Add(ToolButton("视频库", () => OpenPanel("视频库")));
             toolbar.Children.Add(ToolButton("知识点视频库", () => OpenPanel("知识点视频库")));
-            toolbar.Children.Add(ToolButton("关闭面板", () =>
-            {
-                foreach (string name in panels.Keys)
-                {
-                    ((IShapeSolution)manager).GetSolutionVM(name).IsShow = Visibility.Collapsed;
-                }
-            }));
+            toolbar.Children.Add(ToolButton("关闭面板", HidePanels));
 
             DockPanel root = new DockPanel();
             DockPanel.SetDock(toolbar, Dock.Top);
@@ -154,11 +148,16 @@ namespace VideoHost
                 panelHost.Children.Add(view);
                 vm.IsShowChangedEvent = () => view.Visibility = vm.IsShow;
             }
-            foreach (string other in panels.Keys)
-            {
-                solution.GetSolutionVM(other).IsShow = Visibility.Collapsed;
-            }
+            HidePanels();
             vm.Show();
+        }
+
+        private void HidePanels()
+        {
+            foreach (string name in panels.Keys)
+            {
+                ((IShapeSolution)manager).GetSolutionVM(name).IsShow = Visibility.Collapsed;
+            }
         }
     }
 }

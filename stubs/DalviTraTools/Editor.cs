@@ -154,22 +154,21 @@ namespace DalviTra
     {
         public static void SetPlayVideoPlayButton(bool isHide)
         {
-            foreach (IShapeBaseVM item in SelectShapeVMManager.CurrentSelectShapeVMs)
-            {
-                if (item.Shape.extensionStyle is VideoExtStyle style)
-                {
-                    style.IsHidePlayButton = isHide;
-                }
-            }
+            SetSelectedVideoStyles(style => style.IsHidePlayButton = isHide);
         }
 
         public static void SetPlayVideoHideProgressBar(bool isHide)
+        {
+            SetSelectedVideoStyles(style => style.IsHideProgressBar = isHide);
+        }
+
+        private static void SetSelectedVideoStyles(Action<VideoExtStyle> change)
         {
             foreach (IShapeBaseVM item in SelectShapeVMManager.CurrentSelectShapeVMs)
             {
                 if (item.Shape.extensionStyle is VideoExtStyle style)
                 {
-                    style.IsHideProgressBar = isHide;
+                    change(style);
                 }
             }
         }
