@@ -156,7 +156,7 @@ namespace DalviTra
             }
             if (!string.IsNullOrEmpty(search))
             {
-                found = found.Where(item => ((string)item["name"]).Contains(search)).ToList();
+                found = found.Where(item => ((string)item["name"]).IndexOf(search, StringComparison.OrdinalIgnoreCase) >= 0).ToList();
             }
             Dictionary<string, object> paginator = new Dictionary<string, object>
             {
