@@ -67,15 +67,8 @@ namespace DalviTra
         /// </summary>
         public static System.Drawing.Bitmap ImageSourceToBitmap(ImageSource source)
         {
-            DrawingVisual visual = new DrawingVisual();
-            using (DrawingContext context = visual.RenderOpen())
-            {
-                context.DrawImage(source, new Rect(0, 0, source.Width, source.Height));
-            }
-            RenderTargetBitmap target = new RenderTargetBitmap((int)source.Width, (int)source.Height, 96, 96, PixelFormats.Pbgra32);
-            target.Render(visual);
             PngBitmapEncoder encoder = new PngBitmapEncoder();
-            encoder.Frames.Add(BitmapFrame.Create(target));
+            encoder.Frames.Add(BitmapFrame.Create(Render(source)));
             using (MemoryStream stream = new MemoryStream())
             {
                 encoder.Save(stream);
@@ -84,6 +77,21 @@ namespace DalviTra
                     return new System.Drawing.Bitmap(bitmap);
                 }
             }
+        }
+
+        /// <summary>
+        /// 画面当前的静止图
+        /// </summary>
+        internal static RenderTargetBitmap Render(ImageSource source)
+        {
+            DrawingVisual visual = new DrawingVisual();
+            using (DrawingContext context = visual.RenderOpen())
+            {
+                context.DrawImage(source, new Rect(0, 0, source.Width, source.Height));
+            }
+            RenderTargetBitmap target = new RenderTargetBitmap((int)source.Width, (int)source.Height, 96, 96, PixelFormats.Pbgra32);
+            target.Render(visual);
+            return target;
         }
     }
 

@@ -1,9 +1,11 @@
 // 替身：编辑器 SDK 的服务类（文件、提示、日志、定时、界面线程、消息、课堂广播、小工具）。编辑器本体无法获得。
+// 课堂广播指挥其他机器，是简单的替身：每次广播只写一行日志（类型、目标、值）。
 using GalaSoft.MvvmLight.Messaging;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
 using System.Security.Cryptography;
 using System.Text;
 using System.Windows;
@@ -78,8 +80,19 @@ namespace DalviTra
             return Path.GetExtension(name).TrimStart('.');
         }
 
+        /// <summary>
+        /// 网络地址下载到目标文件，本地文件直接复制
+        /// </summary>
         public static void CopyFileTo(string sourceFile, string destinationFile)
         {
+            if (sourceFile.IndexOf("http") == 0)
+            {
+                using (WebClient client = new WebClient())
+                {
+                    client.DownloadFile(sourceFile, destinationFile);
+                }
+                return;
+            }
             File.Copy(sourceFile, destinationFile, true);
         }
 
@@ -255,9 +268,9 @@ namespace DalviTra
             Messenger.Default.Register(recipient, msgId, action);
         }
 
-        public static void Send(PrepareEvents msgId, object data)
+        public static void Send(PrepareEvents msgId, object data, object tag = null)
         {
-            Messenger.Default.Send(new MsgBase { msgId = msgId, data = data }, msgId);
+            Messenger.Default.Send(new MsgBase { msgId = msgId, data = data, tag = tag }, msgId);
         }
     }
 
@@ -285,9 +298,17 @@ namespace DalviTra
     public static class PrepareGlobalParams
     {
         /// <summary>
-        /// 课堂广播指挥其他机器，不在此重建，保持为空
+        /// 课堂广播指挥其他机器，不在此重建：只把每次广播写进日志
         /// </summary>
-        public static IBlockManager BlockManager { get; }
+        public static IBlockManager BlockManager { get; } = new LogBlockManager();
+    }
+
+    internal class LogBlockManager : IBlockManager
+    {
+        public void Trigger(BlockSendObject sendObject)
+        {
+            LogHelper.Log("课堂广播 " + sendObject.Type + " " + sendObject.TargetId + " " + sendObject.Value);
+        }
     }
 
     public static class TimeHelper

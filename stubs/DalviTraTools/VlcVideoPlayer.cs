@@ -117,9 +117,16 @@ namespace DalviTra
             player.Pause();
         }
 
+        /// <summary>
+        /// 交出的画面换成当前帧的静止图后再关闭，释放后仍显示最后一帧
+        /// </summary>
         public void Dispose()
         {
             timer.Stop();
+            if (VideoSource is DrawingImage image && image.Drawing is VideoDrawing video)
+            {
+                image.Drawing = new ImageDrawing(ImageConvertHelper.Render(image), video.Rect);
+            }
             player.Close();
             IsDisposed = true;
         }
