@@ -42,6 +42,24 @@ namespace VideoHost
             toolbar.Children.Add(ToolButton("视频库", () => OpenPanel("视频库")));
             toolbar.Children.Add(ToolButton("知识点视频库", () => OpenPanel("知识点视频库")));
             toolbar.Children.Add(ToolButton("关闭面板", HidePanels));
+            ComboBox pagePicker = new ComboBox { ItemsSource = Enum.GetValues(typeof(PageType)), SelectedItem = PageManager.Instance.CurrentPage, Margin = new Thickness(4) };
+            pagePicker.SelectionChanged += (s, e) => ChangePage((PageType)pagePicker.SelectedItem);
+            toolbar.Children.Add(pagePicker);
+            // 编辑器的动画与课堂控制发给视频的消息
+            toolbar.Children.Add(ToolButton("播放", () => SendToSelected(PrepareEvents.指定音频视频开始, null)));
+            toolbar.Children.Add(ToolButton("暂停", () => SendToSelected(PrepareEvents.指定音频视频暂停, null)));
+            TextBox rangeBox = new TextBox { Text = "2000-5000", Width = 80, Margin = new Thickness(4), ToolTip = "片段：开始-结束，毫秒" };
+            toolbar.Children.Add(rangeBox);
+            toolbar.Children.Add(ToolButton("片段播放", () =>
+            {
+                string[] range = rangeBox.Text.Split('-');
+                if (range.Length == 2 && long.TryParse(range[0], out long start) && long.TryParse(range[1], out long end))
+                {
+                    SendToSelected(PrepareEvents.智能指定音频视频开始, new long[] { start, end });
+                }
+            }));
+            toolbar.Children.Add(ToolButton("全部暂停", () => MessengerHelper.Send(PrepareEvents.音频视频公共暂停, null)));
+            toolbar.Children.Add(ToolButton("全部停止", () => MessengerHelper.Send(PrepareEvents.音频视频公共停止, null)));
 
             DockPanel root = new DockPanel();
             DockPanel.SetDock(toolbar, Dock.Top);
@@ -103,6 +121,36 @@ namespace VideoHost
             shape.shapeStyle.PropertyChanged += (s, e) => Place(view, shape.shapeStyle);
             slide.Children.Add(view);
             shapes.Add(vm);
+        }
+
+        /// <summary>
+        /// 像编辑器进入页面一样：图形停用并移出幻灯片，换页，清除选择，再按原顺序重新加入
+        /// </summary>
+        private void ChangePage(PageType page)
+        {
+            List<Shape> onSlide = new List<Shape>();
+            foreach (IShapeBaseVM vm in shapes)
+            {
+                ((ShapeBaseWithCtrlBarVM)vm).OnUnUsed();
+                onSlide.Add(vm.Shape);
+            }
+            slide.Children.Clear();
+            shapes.Clear();
+            PageManager.Instance.CurrentPage = page;
+            SelectShapeVMManager.CurrentSelectShapeVMs.Clear();
+            Title = "视频图形宿主示例 - " + page;
+            onSlide.ForEach(AddShape);
+        }
+
+        /// <summary>
+        /// 消息带选中图形的 id；没有选中时不发
+        /// </summary>
+        private void SendToSelected(PrepareEvents msgId, object tag)
+        {
+            if (SelectShapeVMManager.CurrentSelectShapeVMs.Count > 0)
+            {
+                MessengerHelper.Send(msgId, SelectShapeVMManager.CurrentSelectShapeVMs[0].Shape.id, tag);
+            }
         }
 
         /// <summary>
