@@ -50,11 +50,14 @@ namespace DalviTra
             }
             set
             {
-                // Every selected shape must carry a VideoExtStyle; a shape with another style or
-                // none makes this cast throw before the undo action is recorded.
+                // Shapes without a VideoExtStyle are skipped, so a mixed selection still updates its
+                // video shapes.
                 foreach (var item in SelectShapeVMManager.CurrentSelectShapeVMs)
                 {
-                    ((VideoExtStyle)item.Shape.extensionStyle).AutoPlay = value;
+                    if (item.Shape.extensionStyle is VideoExtStyle style)
+                    {
+                        style.AutoPlay = value;
+                    }
                 }
                 // Records one adjust action for the whole selection after all shapes are changed,
                 // so a single undo reverts them together.
@@ -94,8 +97,7 @@ namespace DalviTra
             }
             set
             {
-                // Unlike AutoPlay, shapes without a VideoExtStyle are skipped here, so a mixed
-                // selection still updates its video shapes.
+                // As in AutoPlay, shapes without a VideoExtStyle are skipped.
                 foreach (var item in SelectShapeVMManager.CurrentSelectShapeVMs)
                 {
                     if (item.Shape.extensionStyle != null)
