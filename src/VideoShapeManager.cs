@@ -322,7 +322,7 @@ namespace DalviTra
                                 vm.Shape.media = itemSrt;
                                 // Width, height, duration and snapshot are reset to zero or empty
                                 // so they can be filled again from the new file through the TwoWay
-                                // bindings. The fold flag is cleared because the zero size no
+                                // bindings. The fold flags are cleared because the zero size no
                                 // longer matches a halved one.
                                 vm.Shape.shapeStyle.Width = 0;
                                 vm.Shape.shapeStyle.Height = 0;
@@ -330,6 +330,7 @@ namespace DalviTra
                                 es_style.Duration = 0;
                                 es_style.Snapshot = "";
                                 es_style.IsFold = false;
+                                es_style.IsHorizontalFold = false;
                                 vm.OnDataLoaded();
                                 // Tells listeners, keyed by shape id, that the source changed so
                                 // the player reloads it.
