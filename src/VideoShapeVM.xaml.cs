@@ -29,18 +29,19 @@ namespace DalviTra
                 {
                     string VideoSource = FileManager.GetPresentationPath(this.Shape.media);
                     // Media stored without an extension is renamed on disk to end in ".mp4"; the
-                    // shape's media name is only updated when the file already exists or the move
-                    // succeeded.
+                    // returned path and the shape's media name are only updated when the file
+                    // already exists or the move succeeded.
                     if (!this.Shape.media.Contains("."))
                     {
                         bool bChange = true;
                         if (!FileManager.IsFileExist(VideoSource + ".mp4"))
                             bChange = FileManager.MoveFileTo(VideoSource, VideoSource + ".mp4");
 
-                        // The returned path always gets ".mp4", even if the move failed.
-                        VideoSource += ".mp4";
                         if (bChange)
+                        {
+                            VideoSource += ".mp4";
                             this.Shape.media += ".mp4";
+                        }
                     }
                     return VideoSource;
                 }
