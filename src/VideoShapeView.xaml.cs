@@ -465,8 +465,8 @@ namespace DalviTra
 
                 if (this.NaturalVideoWidth == 0 || this.NaturalVideoHeight == 0)
                 {
-                    this.NaturalVideoWidth = imageCache.bitmapImage.Width;
-                    this.NaturalVideoHeight = imageCache.bitmapImage.Height;
+                    this.NaturalVideoWidth = IsHorizontalFold ? imageCache.bitmapImage.Width / 2 : imageCache.bitmapImage.Width;
+                    this.NaturalVideoHeight = IsFold ? imageCache.bitmapImage.Height / 2 : imageCache.bitmapImage.Height;
                 }
             }
             else
@@ -837,7 +837,16 @@ namespace DalviTra
         {
             DispatcherHelper.BeginInvoke(() =>
             {
-                if (!this.IsLoaded || string.IsNullOrEmpty(SnapshotName)) { return; }
+                if (!this.IsLoaded || string.IsNullOrEmpty(SnapshotName))
+                {
+                    // No cover is saved, but the capture player is still released.
+                    if (SnapshotPlayer != null && !SnapshotPlayer.IsDisposed)
+                    {
+                        SnapshotPlayer.Dispose();
+                    }
+                    SnapshotPlayer = null;
+                    return;
+                }
 
                 if (SnapshotPlayer != null && !SnapshotPlayer.IsDisposed)
                 {
@@ -935,12 +944,14 @@ namespace DalviTra
 
                 Microsoft.WindowsAPICodePack.Shell.ShellFile shellFile = Microsoft.WindowsAPICodePack.Shell.ShellFile.FromFilePath(Source);
                 System.Drawing.Bitmap shellThumb = shellFile.Thumbnail.ExtraLargeBitmap;
+                shellFile.Dispose();
 
                 // A shell thumbnail of exactly 1024x1024 is taken to mean no real frame was
                 // available, so the frame is captured with VLC instead; any other size is used as
                 // the cover directly.
                 if (shellThumb.Width == 1024 && shellThumb.Height == 1024)//获取不到图片就用VLC截取
                 {
+                    shellThumb.Dispose();
                     GetSnapshotByVLC(checkTime);
                 }
                 else

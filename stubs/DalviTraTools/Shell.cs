@@ -30,7 +30,7 @@ namespace Shell32
 
 namespace Microsoft.WindowsAPICodePack.Shell
 {
-    public class ShellFile
+    public class ShellFile : System.IDisposable
     {
         public static ShellFile FromFilePath(string path)
         {
@@ -38,6 +38,13 @@ namespace Microsoft.WindowsAPICodePack.Shell
         }
 
         public ShellThumbnail Thumbnail { get; } = new ShellThumbnail();
+
+        /// <summary>
+        /// 替身不持有外壳对象，没有要释放的
+        /// </summary>
+        public void Dispose()
+        {
+        }
     }
 
     public class ShellThumbnail
