@@ -482,12 +482,16 @@ namespace DalviTra
 
                     // Debounces typing: the search runs 400 ms after the last change, keyed
                     // "VideoSearch" so a newer keystroke replaces the pending one. Clearing the
-                    // text does not re-run the search.
+                    // text reloads the list without it.
                     TimerHelper.Deley(400, () =>
                     {
                         if ((SearchText != null) & (SearchText != ""))
                         {
                             MusicSearch();
+                        }
+                        else
+                        {
+                            PageIndex = 0;
                         }
                     }, "VideoSearch");
                 }
@@ -595,13 +599,20 @@ namespace DalviTra
                 }
                 IsShowLodingPic = true;
                 // The cached JSON fills the filters right away; the server response below then
-                // replaces both the filters and the cache.
+                // replaces both the filters and the cache, also when the cache could not be read.
                 string json = ConfigParam.Get("VideoVersionGradeJson_english");
                 if (!string.IsNullOrEmpty(json))
                 {
-                    var getLocalStr = JSON.ToObject<VersionGradeVolumeModel>(json);
-                    SetVersionGradeData(getLocalStr);
-                    IsShowLodingPic = false;
+                    try
+                    {
+                        var getLocalStr = JSON.ToObject<VersionGradeVolumeModel>(json);
+                        SetVersionGradeData(getLocalStr);
+                        IsShowLodingPic = false;
+                    }
+                    catch (Exception e)
+                    {
+                        Console.WriteLine(e);
+                    }
                 }
                 HttpHelper.Post(HttpParam.GetVideoPeriodGradeByEnglishCondition(_subjectId), (result, response) =>
                 {
@@ -668,7 +679,9 @@ namespace DalviTra
             VolumeData = new ObservableCollection<ConditionData>(dataModel.volume_list);
         }
         private bool _isCatalogRequestSuccess = true;
+        private bool _isCatalogRequestWaiting = false;
         private bool _isRequestSuccess = true;
+        private bool _isRequestWaiting = false;
         /// <summary>
         /// 获取课程目录条件
         /// </summary>
@@ -676,10 +689,11 @@ namespace DalviTra
         {
             try
             {
-                // Drops calls while a catalog request is in flight; every response path, including
-                // errors, clears the flag so later calls can run.
+                // A call made while a catalog request is in flight is sent again once it ends; every
+                // response path, including errors, clears the flag so later calls can run.
                 if (!_isCatalogRequestSuccess)
                 {
+                    _isCatalogRequestWaiting = true;
                     return;
                 }
                 _isCatalogRequestSuccess = false;
@@ -695,16 +709,32 @@ namespace DalviTra
                             item.catalogType = "english";
                         }
                         Catalog = new ObservableCollection<ConditionCatalogData>(data);
+                        SelectedCatalog = null;
                         _isCatalogRequestSuccess = true;
+                        if (_isCatalogRequestWaiting)
+                        {
+                            _isCatalogRequestWaiting = false;
+                            RequireCatalogCondition();
+                        }
                     }
                     catch (Exception e)
                     {
                         Console.WriteLine(e);
                         _isCatalogRequestSuccess = true;
+                        if (_isCatalogRequestWaiting)
+                        {
+                            _isCatalogRequestWaiting = false;
+                            RequireCatalogCondition();
+                        }
                     }
                 }, (err) =>
                 {
                     _isCatalogRequestSuccess = true;
+                    if (_isCatalogRequestWaiting)
+                    {
+                        _isCatalogRequestWaiting = false;
+                        RequireCatalogCondition();
+                    }
                 });
             }
             catch (Exception)
@@ -715,9 +745,10 @@ namespace DalviTra
         void RequireVideo()
         {
             // Only one video request runs at a time; a page or filter change made during a request
-            // is ignored, not queued.
+            // is sent once that request ends.
             if (!_isRequestSuccess)
             {
+                _isRequestWaiting = true;
                 return;
             }
             _isRequestSuccess = false;
@@ -754,6 +785,11 @@ namespace DalviTra
                         }
                         IsShowLodingPic = false;
                         _isRequestSuccess = true;
+                        if (_isRequestWaiting)
+                        {
+                            _isRequestWaiting = false;
+                            RequireVideo();
+                        }
                     }
                     catch (Exception e)
                     {
@@ -764,6 +800,11 @@ namespace DalviTra
                         _isRequestSuccess = true;
                         TotalCount = 0;
                         TotalPages = 0;
+                        if (_isRequestWaiting)
+                        {
+                            _isRequestWaiting = false;
+                            RequireVideo();
+                        }
                     }
                 }, err =>
                 {
@@ -772,16 +813,20 @@ namespace DalviTra
                     IsShowLodingPic = false;
                     IsShowEmpty = true;
                     TotalCount = 0;
-                    // A failed request clears the list but keeps TotalPages, unlike the
-                    // parse-error path, which zeroes it.
+                    TotalPages = 0;
                     VideoDataItem?.Clear();
+                    if (_isRequestWaiting)
+                    {
+                        _isRequestWaiting = false;
+                        RequireVideo();
+                    }
                 });
         }
         public void Show()
         {
             IsShow = Visibility.Visible;
-            // Clearing the search starts no search, because the debounced callback skips empty
-            // text.
+            // A search text left from before is cleared; the debounced callback then reloads the
+            // list once more without it.
             SearchText = string.Empty;
             RequireCondition();
             // Runs at once, before the condition request returns, so the first page uses whatever

@@ -39,6 +39,8 @@ namespace DalviTra
 
         private bool _isRequestSuccess = true;
 
+        private bool _isRequestWaiting = false;
+
         #region 公用属性
 
         private Visibility isShow = Visibility.Collapsed;
@@ -318,13 +320,13 @@ namespace DalviTra
                 if (searchText == value) return;
                 searchText = value;
                 RaisePropertyChanged("SearchText");
-                // Debounces typing by 400 ms under the key "VideoSearch"; an empty box does not
-                // trigger a search, so clearing the text leaves the current results on screen.
+                // Debounces typing by 400 ms under the key "VideoSearch"; an emptied box reloads
+                // the list from the first page without the search text.
                 TimerHelper.Deley(400, delegate
                 {
                     if (SearchText == null | SearchText == "")
                     {
-                        return;
+                        PageIndex = 0;
                     }
                     else
                     {
@@ -418,13 +420,20 @@ namespace DalviTra
 
                 // Cached filter data is applied first so the dialog is usable offline or before
                 // the request returns; the network result below then overwrites it and refreshes
-                // the cache.
+                // the cache, also when the cache could not be read.
                 string cachedJson = ConfigParam.Get("VideoVersionGradeJson_math");
                 if (!string.IsNullOrEmpty(cachedJson))
                 {
-                    var localData = fastJSON.JSON.ToObject<LearningPeriodGradeList>(cachedJson);
-                    SetSectionPeriodGradeData(localData);
-                    IsShowLodingPic = false;
+                    try
+                    {
+                        var localData = fastJSON.JSON.ToObject<LearningPeriodGradeList>(cachedJson);
+                        SetSectionPeriodGradeData(localData);
+                        IsShowLodingPic = false;
+                    }
+                    catch (Exception ex)
+                    {
+                        Console.WriteLine(ex);
+                    }
                 }
 
                 HttpHelper.Post(HttpParam.GetVideoPeriodGradeCondition(),
@@ -490,6 +499,7 @@ namespace DalviTra
                                 if (Catalog != null)
                                 {
                                     SelectedCataLofStr = "目录";
+                                    SelectedCatalog = null;
                                 }
                             }
                             catch (Exception ex)
@@ -511,10 +521,14 @@ namespace DalviTra
 
         private void RequireVideo()
         {
-            // _isRequestSuccess acts as an in-flight flag: while a request is pending, further
-            // calls are dropped rather than queued, so a filter change made mid-request does not
-            // reload.
-            if (!_isRequestSuccess) return;
+            // _isRequestSuccess acts as an in-flight flag: a call made while a request is pending
+            // is remembered and sent once that request ends, so the list follows the latest
+            // filters and page.
+            if (!_isRequestSuccess)
+            {
+                _isRequestWaiting = true;
+                return;
+            }
             // Without both a stage and a grade, no request is sent and the empty state is shown
             // instead.
             if (SelectedSchoolSectionPeriod == null || SelectedGrade == null)
@@ -559,6 +573,11 @@ namespace DalviTra
 
                     IsShowLodingPic = false;
                     _isRequestSuccess = true;
+                    if (_isRequestWaiting)
+                    {
+                        _isRequestWaiting = false;
+                        RequireVideo();
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -572,6 +591,11 @@ namespace DalviTra
                     // The flag is reset on every path, including exceptions and network errors, so
                     // a failed request does not block later ones.
                     _isRequestSuccess = true;
+                    if (_isRequestWaiting)
+                    {
+                        _isRequestWaiting = false;
+                        RequireVideo();
+                    }
                 }
             },
             (err) =>
@@ -581,7 +605,13 @@ namespace DalviTra
                 IsShowEmpty = true;
                 VideoDataItem?.Clear();
                 TotalCount = 0;
+                TotalPages = 0;
                 _isRequestSuccess = true;
+                if (_isRequestWaiting)
+                {
+                    _isRequestWaiting = false;
+                    RequireVideo();
+                }
             }, false, true);
         }
 
@@ -593,8 +623,8 @@ namespace DalviTra
             // hidden.
             IsShow = Visibility.Visible;
             RequireCondition();
-            // On a first show this may be dropped if the setter chain from cached condition data
-            // has already started a request.
+            // On a first show this may wait for a request that the setter chain from cached
+            // condition data has already started.
             RequireVideo();
         }
 
