@@ -711,21 +711,16 @@ namespace DalviTra
                         Catalog = new ObservableCollection<ConditionCatalogData>(data);
                         SelectedCatalog = null;
                         _isCatalogRequestSuccess = true;
-                        if (_isCatalogRequestWaiting)
-                        {
-                            _isCatalogRequestWaiting = false;
-                            RequireCatalogCondition();
-                        }
                     }
                     catch (Exception e)
                     {
                         Console.WriteLine(e);
                         _isCatalogRequestSuccess = true;
-                        if (_isCatalogRequestWaiting)
-                        {
-                            _isCatalogRequestWaiting = false;
-                            RequireCatalogCondition();
-                        }
+                    }
+                    if (_isCatalogRequestWaiting)
+                    {
+                        _isCatalogRequestWaiting = false;
+                        RequireCatalogCondition();
                     }
                 }, (err) =>
                 {
@@ -785,11 +780,6 @@ namespace DalviTra
                         }
                         IsShowLodingPic = false;
                         _isRequestSuccess = true;
-                        if (_isRequestWaiting)
-                        {
-                            _isRequestWaiting = false;
-                            RequireVideo();
-                        }
                     }
                     catch (Exception e)
                     {
@@ -800,11 +790,11 @@ namespace DalviTra
                         _isRequestSuccess = true;
                         TotalCount = 0;
                         TotalPages = 0;
-                        if (_isRequestWaiting)
-                        {
-                            _isRequestWaiting = false;
-                            RequireVideo();
-                        }
+                    }
+                    if (_isRequestWaiting)
+                    {
+                        _isRequestWaiting = false;
+                        RequireVideo();
                     }
                 }, err =>
                 {

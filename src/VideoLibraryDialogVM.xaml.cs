@@ -573,11 +573,6 @@ namespace DalviTra
 
                     IsShowLodingPic = false;
                     _isRequestSuccess = true;
-                    if (_isRequestWaiting)
-                    {
-                        _isRequestWaiting = false;
-                        RequireVideo();
-                    }
                 }
                 catch (Exception ex)
                 {
@@ -591,11 +586,11 @@ namespace DalviTra
                     // The flag is reset on every path, including exceptions and network errors, so
                     // a failed request does not block later ones.
                     _isRequestSuccess = true;
-                    if (_isRequestWaiting)
-                    {
-                        _isRequestWaiting = false;
-                        RequireVideo();
-                    }
+                }
+                if (_isRequestWaiting)
+                {
+                    _isRequestWaiting = false;
+                    RequireVideo();
                 }
             },
             (err) =>
