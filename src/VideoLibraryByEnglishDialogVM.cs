@@ -47,7 +47,7 @@ namespace DalviTra
         private ObservableCollection<ConditionData> _gradeDataItem;
         private ConditionData _selectedGrade;
         private ObservableCollection<ConditionData> _volumeData;
-        private ConditionData _selectedvolumeData;
+        private ConditionData _selectedVolumeData;
         private int pageSize = 20;
         private ObservableCollection<CourseCatalogModel> _courseCatalog;
         private CourseCatalogModel _selectedCourseCatalog;
@@ -223,7 +223,7 @@ namespace DalviTra
 
         private string _selectedCataLogStr = "目录";
 
-        public string SelectedCataLofStr
+        public string SelectedCataLogStr
         {
             get
             {
@@ -242,7 +242,7 @@ namespace DalviTra
         {
             get
             {
-                // Visibility gates searching: MusicSearch does nothing unless the dialog is shown.
+                // Visibility gates searching: VideoSearch does nothing unless the dialog is shown.
                 return isShow;
             }
             set
@@ -330,7 +330,7 @@ namespace DalviTra
                 {
                     SelectedGradeStr = "年级";
                     SelectedVolumeStr = "上下册";
-                    SelectedCataLofStr = "目录";
+                    SelectedCataLogStr = "目录";
                     RequireCatalogCondition();
                 }
                 RaisePropertyChanged("GradeDataItem");
@@ -376,11 +376,11 @@ namespace DalviTra
         {
             get
             {
-                return _selectedvolumeData;
+                return _selectedVolumeData;
             }
             set
             {
-                _selectedvolumeData = value;
+                _selectedVolumeData = value;
                 if (value != null)
                 {
                     RequireCatalogCondition();
@@ -487,7 +487,7 @@ namespace DalviTra
                     {
                         if ((SearchText != null) & (SearchText != ""))
                         {
-                            MusicSearch();
+                            VideoSearch();
                         }
                         else
                         {
@@ -503,16 +503,16 @@ namespace DalviTra
             {
                 if (searchButton == null)
                 {
-                    searchButton = new RelayCommand(MusicSearch);
+                    searchButton = new RelayCommand(VideoSearch);
                 }
                 return searchButton;
             }
         }
 
         /// <summary>
-        /// 搜索课件
+        /// 搜索视频
         /// </summary>
-        public void MusicSearch()
+        public void VideoSearch()
         {
             if (IsShow != Visibility.Visible)
             {
@@ -605,8 +605,8 @@ namespace DalviTra
                 {
                     try
                     {
-                        var getLocalStr = JSON.ToObject<VersionGradeVolumeModel>(json);
-                        SetVersionGradeData(getLocalStr);
+                        var localData = JSON.ToObject<VersionGradeVolumeModel>(json);
+                        SetVersionGradeData(localData);
                         IsShowLodingPic = false;
                     }
                     catch (Exception e)

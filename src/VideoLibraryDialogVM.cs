@@ -98,15 +98,15 @@ namespace DalviTra
         /// <summary>
         /// 选择的学段年级
         /// </summary>
-        private SchoolSectionPeriodGradeData _selectedSelectedSchoolSectionPeriod;
+        private SchoolSectionPeriodGradeData _selectedSchoolSectionPeriod;
         public SchoolSectionPeriodGradeData SelectedSchoolSectionPeriod
         {
-            get { return _selectedSelectedSchoolSectionPeriod; }
+            get { return _selectedSchoolSectionPeriod; }
             set
             {
                 // Changing the stage rebuilds the grade list from its children, but the selected
                 // grade keeps its old value until something reassigns it.
-                _selectedSelectedSchoolSectionPeriod = value;
+                _selectedSchoolSectionPeriod = value;
                 if (value != null)
                 {
                     GradeDataItem = new ObservableCollection<ConditionData>(SelectedSchoolSectionPeriod.children);
@@ -217,7 +217,7 @@ namespace DalviTra
         }
 
         private string _selectedCataLogStr ="目录";
-        public string SelectedCataLofStr
+        public string SelectedCataLogStr
         {
             get { return _selectedCataLogStr; }
             set { Set(ref _selectedCataLogStr, value); }
@@ -330,7 +330,7 @@ namespace DalviTra
                     }
                     else
                     {
-                        MusicSearch();
+                        VideoSearch();
                     }
 
                 }, "VideoSearch");
@@ -344,13 +344,13 @@ namespace DalviTra
             {
                 if (searchButton == null)
                 {
-                    searchButton = new RelayCommand(MusicSearch, false);
+                    searchButton = new RelayCommand(VideoSearch, false);
                 }
                 return searchButton;
             }
         }
 
-        public void MusicSearch()
+        public void VideoSearch()
         {
             // Searches are ignored while the dialog is hidden.
             if (IsShow != Visibility.Visible) return;
@@ -498,7 +498,7 @@ namespace DalviTra
                                 Catalog = new ObservableCollection<ConditionCatalogData>(data);
                                 if (Catalog != null)
                                 {
-                                    SelectedCataLofStr = "目录";
+                                    SelectedCataLogStr = "目录";
                                     SelectedCatalog = null;
                                 }
                             }
@@ -614,7 +614,7 @@ namespace DalviTra
 
         public void Show()
         {
-            // Visibility must be set first because MusicSearch ignores calls while the dialog is
+            // Visibility must be set first because VideoSearch ignores calls while the dialog is
             // hidden.
             IsShow = Visibility.Visible;
             RequireCondition();
