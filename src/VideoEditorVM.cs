@@ -102,9 +102,9 @@ namespace DalviTra
                 {
                     if (item.Shape.extensionStyle != null)
                     {
-                        if (item.Shape.extensionStyle is VideoExtStyle i)
+                        if (item.Shape.extensionStyle is VideoExtStyle style)
                         {
-                            i.OnlinePlay = value;
+                            style.OnlinePlay = value;
                         }
                     }
                 }

@@ -125,7 +125,7 @@ namespace DalviTra
         /// 创建图像解决方案视图
         /// </summary>
         /// <returns></returns>
-        public System.Windows.Controls.UserControl GetSolutionView(string name)
+        public UserControl GetSolutionView(string name)
         {
             // Uses the same names as GetSolutionVM so that each view is paired with its own VM.
             if (name == "视频库")
@@ -309,34 +309,31 @@ namespace DalviTra
             LoadingManager.Show("视频替换中...");
             try
             {
-                string itemSrt = FileManager.CopyFileToPresentation(sourceFile);
-                if (!string.IsNullOrEmpty(itemSrt))
+                string mediaName = FileManager.CopyFileToPresentation(sourceFile);
+                if (!string.IsNullOrEmpty(mediaName))
                 {
-                    foreach (IShapeBaseVM item in SelectShapeVMManager.CurrentSelectShapeVMs)
+                    foreach (IShapeBaseVM vm in SelectShapeVMManager.CurrentSelectShapeVMs)
                     {
-                        if (item.ShapeType == ShapeType.Video)
+                        if (vm.ShapeType == ShapeType.Video)
                         {
-                            IShapeBaseVM vm;
-                            if ((vm = item) != null)    //直接替换
-                            {
-                                vm.Shape.media = itemSrt;
-                                // Width, height, duration and snapshot are reset to zero or empty
-                                // so they can be filled again from the new file through the TwoWay
-                                // bindings. The fold flags are cleared because the zero size no
-                                // longer matches a halved one.
-                                vm.Shape.shapeStyle.Width = 0;
-                                vm.Shape.shapeStyle.Height = 0;
-                                VideoExtStyle es_style = vm.Shape.extensionStyle as VideoExtStyle;
-                                es_style.Duration = 0;
-                                es_style.Snapshot = "";
-                                es_style.IsFold = false;
-                                es_style.IsHorizontalFold = false;
-                                vm.OnDataLoaded();
-                                // Tells listeners, keyed by shape id, that the source changed so
-                                // the player reloads it.
-                                MessengerHelper.Send(PrepareEvents.刷新媒体资源, vm.Shape.id);
-                                break;
-                            }
+                            //直接替换
+                            vm.Shape.media = mediaName;
+                            // Width, height, duration and snapshot are reset to zero or empty
+                            // so they can be filled again from the new file through the TwoWay
+                            // bindings. The fold flags are cleared because the zero size no
+                            // longer matches a halved one.
+                            vm.Shape.shapeStyle.Width = 0;
+                            vm.Shape.shapeStyle.Height = 0;
+                            VideoExtStyle es_style = vm.Shape.extensionStyle as VideoExtStyle;
+                            es_style.Duration = 0;
+                            es_style.Snapshot = "";
+                            es_style.IsFold = false;
+                            es_style.IsHorizontalFold = false;
+                            vm.OnDataLoaded();
+                            // Tells listeners, keyed by shape id, that the source changed so
+                            // the player reloads it.
+                            MessengerHelper.Send(PrepareEvents.刷新媒体资源, vm.Shape.id);
+                            break;
                         }
                     }
                     // The success message is held back by 1000 ms, leaving the overlay up while

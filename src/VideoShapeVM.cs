@@ -27,23 +27,23 @@ namespace DalviTra
             {
                 if (this.IfCanUse && !string.IsNullOrEmpty(this.Shape.media))
                 {
-                    string VideoSource = FileManager.GetPresentationPath(this.Shape.media);
+                    string videoPath = FileManager.GetPresentationPath(this.Shape.media);
                     // Media stored without an extension is renamed on disk to end in ".mp4"; the
                     // returned path and the shape's media name are only updated when the file
                     // already exists or the move succeeded.
                     if (!this.Shape.media.Contains("."))
                     {
                         bool bChange = true;
-                        if (!FileManager.IsFileExist(VideoSource + ".mp4"))
-                            bChange = FileManager.MoveFileTo(VideoSource, VideoSource + ".mp4");
+                        if (!FileManager.IsFileExist(videoPath + ".mp4"))
+                            bChange = FileManager.MoveFileTo(videoPath, videoPath + ".mp4");
 
                         if (bChange)
                         {
-                            VideoSource += ".mp4";
+                            videoPath += ".mp4";
                             this.Shape.media += ".mp4";
                         }
                     }
-                    return VideoSource;
+                    return videoPath;
                 }
                 else
                 {
