@@ -461,7 +461,7 @@ namespace DalviTra
             var imageCache = ImageCacheHelper.GetImageCache(SnapshotName, 0);
             if (imageCache != null)
             {
-                VideoCoverImageMask.Source = imageCache.bitmapImage as ImageSource;
+                VideoCoverImageMask.Source = imageCache.bitmapImage;
 
                 if (this.NaturalVideoWidth == 0 || this.NaturalVideoHeight == 0)
                 {
@@ -606,7 +606,7 @@ namespace DalviTra
                         {
                             Type = BlockSendType.视频进度,
                             TargetId = ShapeId,
-                            Value = new double[] { double.Parse(_lastChangeTime.ToString()), double.Parse(MediaPlayer.Time.ToString()) }
+                            Value = new double[] { _lastChangeTime, MediaPlayer.Time }
                         });
                     }
                 }
@@ -889,7 +889,7 @@ namespace DalviTra
                         var transgroup = new TransformedBitmap();
                         transgroup.BeginInit();
                         transgroup.Source = (BitmapSource)SnapshotPlayer.VideoSource;
-                        transgroup.Transform = new ScaleTransform((double)SnapshotPlayer.VideoSource.Height / (double)SnapshotPlayer.VideoSource.Width, (double)SnapshotPlayer.VideoSource.Width / (double)SnapshotPlayer.VideoSource.Height);
+                        transgroup.Transform = new ScaleTransform(SnapshotPlayer.VideoSource.Height / SnapshotPlayer.VideoSource.Width, SnapshotPlayer.VideoSource.Width / SnapshotPlayer.VideoSource.Height);
                         transgroup.EndInit();
 
                         var bitmap = ImageCompressHelper.CompressBitmapSize(ImageConvertHelper.ImageSourceToBitmap(transgroup), 1024);
@@ -942,7 +942,7 @@ namespace DalviTra
                     }
                 }
 
-                Microsoft.WindowsAPICodePack.Shell.ShellFile shellFile = Microsoft.WindowsAPICodePack.Shell.ShellFile.FromFilePath(Source);
+                ShellFile shellFile = ShellFile.FromFilePath(Source);
                 System.Drawing.Bitmap shellThumb = shellFile.Thumbnail.ExtraLargeBitmap;
                 shellFile.Dispose();
 
@@ -976,7 +976,7 @@ namespace DalviTra
                     var imageCache = ImageCacheHelper.GetImageCache(SnapshotName, 0);
                     if (imageCache != null)
                     {
-                        VideoCoverImageMask.Source = imageCache.bitmapImage as ImageSource;
+                        VideoCoverImageMask.Source = imageCache.bitmapImage;
                         BottomBar.Visibility = Visibility.Visible;
                     }
                 }
