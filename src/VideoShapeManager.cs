@@ -164,12 +164,11 @@ namespace DalviTra
             }
             menuList.Add(MultiRightMenuModel.VideoReplace);
             menuList.Add(MultiRightMenuModel.SaveVideoOut);
-            VideoExtStyle ext_style = vm.Shape.extensionStyle as VideoExtStyle;
-            if (ext_style != null)
+            if (ess != null)
             {
                 // The checked state of both teaching-time items mirrors the shape's current flags,
                 // so each click toggles that flag.
-                MultiRightMenuModel palyMouth = new MultiRightMenuModel() { MenuType = RightMenuType.MultiPalyMouth, Name = "授课时", ChildList = new List<MultiRightMenuModel>() { new MultiRightMenuModel() { MenuType = RightMenuType.PlayVideoHidePalyButton, Name = "隐藏播放按钮", IsCheckedMenu = ext_style.IsHidePlayButton }, new MultiRightMenuModel() { MenuType = RightMenuType.PalyVideoHideProgressBar, Name = "隐藏播放进度条", IsCheckedMenu = ext_style.IsHideProgressBar } } };
+                MultiRightMenuModel palyMouth = new MultiRightMenuModel() { MenuType = RightMenuType.MultiPalyMouth, Name = "授课时", ChildList = new List<MultiRightMenuModel>() { new MultiRightMenuModel() { MenuType = RightMenuType.PlayVideoHidePalyButton, Name = "隐藏播放按钮", IsCheckedMenu = ess.IsHidePlayButton }, new MultiRightMenuModel() { MenuType = RightMenuType.PalyVideoHideProgressBar, Name = "隐藏播放进度条", IsCheckedMenu = ess.IsHideProgressBar } } };
                 menuList.Add(palyMouth);
             }
             return menuList;
